@@ -1,0 +1,95 @@
+-- Weblog schema: the tables and columns that DataBase, ArticleData, PageData and CategoryData
+-- use. Run it on a new database file before DataBase.Conn is set; the setter seeds [Setting]
+-- and [Statistics].
+
+CREATE TABLE [Setting] (
+    [ID] INTEGER PRIMARY KEY AUTOINCREMENT,
+    [Name] TEXT NOT NULL DEFAULT '',
+    [URL] TEXT NOT NULL DEFAULT '',
+    [ICP] TEXT NOT NULL DEFAULT '',
+    [Language] TEXT NOT NULL DEFAULT '',
+    [Theme] TEXT NOT NULL DEFAULT '',
+    [Intro] TEXT NOT NULL DEFAULT '',
+    [Keywords] TEXT NOT NULL DEFAULT '',
+    [Affiche] TEXT NOT NULL DEFAULT '',
+    [Filter] TEXT NOT NULL DEFAULT '',
+    [UploadExt] TEXT NOT NULL DEFAULT '',
+    [Mail] TEXT NOT NULL DEFAULT '',
+    [MailFrom] TEXT NOT NULL DEFAULT '',
+    [MailHost] TEXT NOT NULL DEFAULT '',
+    [MailPort] INTEGER NOT NULL DEFAULT 0,
+    [MailUID] TEXT NOT NULL DEFAULT '',
+    [MailPWD] TEXT NOT NULL DEFAULT '',
+    [BokeCCID] INTEGER NOT NULL DEFAULT 0,
+    [WatermarkSeat] INTEGER NOT NULL DEFAULT 0,
+    [ParArticleNum] INTEGER NOT NULL DEFAULT 0,
+    [ParCommentNum] INTEGER NOT NULL DEFAULT 0,
+    [ParAppendFineArticleNum] INTEGER NOT NULL DEFAULT 0,
+    [ParAppendRandomArticleNum] INTEGER NOT NULL DEFAULT 0,
+    [ParAppendHotArticleNum] INTEGER NOT NULL DEFAULT 0,
+    [ParAppendHotTagNum] INTEGER NOT NULL DEFAULT 0,
+    [ParAppendNewCommentNum] INTEGER NOT NULL DEFAULT 0,
+    [RssNum] INTEGER NOT NULL DEFAULT 0,
+    [RssMode] INTEGER NOT NULL DEFAULT 0,
+    [WatermarkPath] TEXT NOT NULL DEFAULT '',
+    [IsPage] INTEGER NOT NULL DEFAULT 0,
+    [PageID] INTEGER NOT NULL DEFAULT 0
+);
+
+CREATE TABLE [Statistics] (
+    [ID] INTEGER PRIMARY KEY AUTOINCREMENT,
+    [TagCount] INTEGER NOT NULL DEFAULT 0,
+    [MyTagCount] INTEGER NOT NULL DEFAULT 0,
+    [CateCount] INTEGER NOT NULL DEFAULT 0,
+    [ArtCount] INTEGER NOT NULL DEFAULT 0,
+    [CMTCount] INTEGER NOT NULL DEFAULT 0,
+    [TBCount] INTEGER NOT NULL DEFAULT 0,
+    [PageCount] INTEGER NOT NULL DEFAULT 0,
+    [UserCount] INTEGER NOT NULL DEFAULT 0,
+    [AttachCount] INTEGER NOT NULL DEFAULT 0,
+    [FellowCount] INTEGER NOT NULL DEFAULT 0,
+    [VisitCount] INTEGER NOT NULL DEFAULT 0
+);
+
+CREATE TABLE [Category] (
+    [ID] INTEGER PRIMARY KEY AUTOINCREMENT,
+    [PostCount] INTEGER NOT NULL DEFAULT 0
+);
+
+-- [Local] is TEXT, so "SET [Local] = [ID]" stores the ID as text.
+CREATE TABLE [Article] (
+    [ID] INTEGER PRIMARY KEY AUTOINCREMENT,
+    [CategoryID] INTEGER NOT NULL DEFAULT 0,
+    [Tags] TEXT NOT NULL DEFAULT '',
+    [Local] TEXT NOT NULL DEFAULT '',
+    [Title] TEXT NOT NULL DEFAULT '',
+    [Explain] TEXT NOT NULL DEFAULT '',
+    [Content] TEXT NOT NULL DEFAULT '',
+    [Author] TEXT NOT NULL DEFAULT '',
+    [Publish] DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+    [Password] TEXT NOT NULL DEFAULT '',
+    [Fine] INTEGER NOT NULL DEFAULT 0,
+    [Vote] INTEGER NOT NULL DEFAULT 0,
+    [Reader] INTEGER NOT NULL DEFAULT 0,
+    [PostCount] INTEGER NOT NULL DEFAULT 0,
+    [Show] INTEGER NOT NULL DEFAULT 0,
+    [SwitchCMT] INTEGER NOT NULL DEFAULT 0,
+    [SwitchTB] INTEGER NOT NULL DEFAULT 0,
+    [AutoVerifyCMT] INTEGER NOT NULL DEFAULT 0,
+    [AutoVerifyTB] INTEGER NOT NULL DEFAULT 0
+);
+
+CREATE TABLE [Comment] (
+    [ID] INTEGER PRIMARY KEY AUTOINCREMENT,
+    [ArticleID] INTEGER NOT NULL DEFAULT 0
+);
+
+CREATE TABLE [Page] (
+    [ID] INTEGER PRIMARY KEY AUTOINCREMENT,
+    [Local] TEXT NOT NULL DEFAULT '',
+    [Title] TEXT NOT NULL DEFAULT '',
+    [Content] TEXT NOT NULL DEFAULT '',
+    [Publish] DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+    [Sorting] INTEGER NOT NULL DEFAULT 0,
+    [Show] INTEGER NOT NULL DEFAULT 0
+);
