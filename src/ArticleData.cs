@@ -862,7 +862,7 @@ namespace privaLor.Data
 
             // SQL 参数化
             _DbParameter[] _params = { 
-                new _DbParameter().Set("@local", DbType.String, local),
+                new _DbParameter().Set("@Local", DbType.String, local),
                 new _DbParameter().Set("@OurID", DbType.Int32, ourId),
             };
 
@@ -976,7 +976,7 @@ namespace privaLor.Data
                 {
                     // Every article in oldCid moves, not just one. Statistics.ArtCount is left
                     // alone because the total does not change.
-                    _DbHandler.ExecuteNonQuery("UPDATE [Article] SET [CategoryID] = @NCID WHERE [CategoryID] = @OCID", _params);
+                    intNum = _DbHandler.ExecuteNonQuery("UPDATE [Article] SET [CategoryID] = @NCID WHERE [CategoryID] = @OCID", _params);
                     // Both counts are recomputed from Article rows rather than adjusted, so they
                     // come out right even if they had drifted. When oldCid equals newCid, both
                     // updates write the same count.

@@ -252,5 +252,32 @@ namespace privaLor.Data.Tests
             Assert.True(read.Fine);
             Assert.True(read.Show);
         }
+
+        [Fact]
+        public void ExistsLocalLeavesOutTheArticleItself()
+        {
+            int cid = AddCategory();
+            int id = AddArticle(cid, "taken", "", true);
+            int other = AddArticle(cid, "free", "", true);
+
+            Assert.True(_data.ExistsLocal("taken", 0));
+            Assert.True(_data.ExistsLocal("taken", other));
+            Assert.False(_data.ExistsLocal("taken", id));
+        }
+
+        [Fact]
+        public void MoveArticleReturnsMovedCountAndRecountsCategories()
+        {
+            int from = AddCategory();
+            int to = AddCategory();
+            AddArticle(from, "a", "", true);
+            AddArticle(from, "b", "", true);
+            AddArticle(to, "c", "", true);
+
+            Assert.Equal(2, _data.MoveArticle(from, to));
+
+            Assert.Equal(0, Scalar(string.Format("SELECT [PostCount] FROM [Category] WHERE [ID] = {0}", from)));
+            Assert.Equal(3, Scalar(string.Format("SELECT [PostCount] FROM [Category] WHERE [ID] = {0}", to)));
+        }
     }
 }
