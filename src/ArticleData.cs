@@ -105,8 +105,8 @@ namespace privaLor.Data
         /// <returns>成功返回 ID, 失败返回零或抛出异常</returns>
         public int UpdateArticle(ArticleItem value)
         {
-            // Only the Article row changes here. Category.PostCount and Statistics.ArtCount are
-            // not touched, even when CategoryID differs from the stored value.
+            // When CategoryID differs from the stored value, the old category's PostCount is
+            // lowered and the new one's raised. Statistics.ArtCount is not touched.
             int intId = 0;
 
             // SQL 参数化
@@ -143,6 +143,9 @@ namespace privaLor.Data
                 // nothing and is still returned.
                 try
                 {
+                    // 更新分类文章数量, 读取的是更新前的分类
+                    _DbHandler.ExecuteNonQuery("UPDATE [Category] SET [PostCount] = [PostCount] - 1 WHERE [ID] = (SELECT [CategoryID] FROM [Article] WHERE [ID] = @ID) AND [ID] <> @CID", _params);
+                    _DbHandler.ExecuteNonQuery("UPDATE [Category] SET [PostCount] = [PostCount] + 1 WHERE [ID] = @CID AND EXISTS (SELECT [ID] FROM [Article] WHERE [ID] = @ID AND [CategoryID] <> @CID)", _params);
                     // 更新数据库
                     _DbHandler.ExecuteNonQuery("UPDATE [Article] SET [CategoryID] = @CID, [Tags] = @Tags, [Local] = @Local, [Title] = @Title, [Explain] = @Explain, [Content] = @Content, [Author] = @Author, [Publish] = @Publish, [Password] = @Password, [Fine] = @Fine, [Vote] = @Vote, [Reader] = @Reader, [PostCount] = @PostCount, [Show] = @Show, [SwitchCMT] = @SwitchCMT, [SwitchTB] = @SwitchTB, [AutoVerifyCMT] = @AVCMT, [AutoVerifyTB] = @AVTB WHERE [ID] = @ID", _params);
 
@@ -761,7 +764,11 @@ namespace privaLor.Data
                     {
                         _DbHandler.ExecuteNonQuery(string.Format("UPDATE [Category] SET [PostCount] = [PostCount] - 1 WHERE [ID] = {0}", intCateID));
                     }
-                    _DbHandler.ExecuteNonQuery("UPDATE [Statistics] SET [ArtCount] = [ArtCount] - 1");
+                    // intNum counts the rows that matched the ID, so an unknown ID lowers nothing.
+                    if (intNum > 0)
+                    {
+                        _DbHandler.ExecuteNonQuery("UPDATE [Statistics] SET [ArtCount] = [ArtCount] - 1");
+                    }
 
                     // 提交事务
                     _DbHandler.Commit();

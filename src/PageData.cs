@@ -235,9 +235,12 @@ namespace privaLor.Data
                 db.BeginTransaction();
                 try
                 {
-                    db.ExecuteNonQuery(String.Format("DELETE FROM [Page] WHERE [ID] = {0}", id));
-                    // The delete and the counter decrement commit or roll back together.
-                    db.ExecuteNonQuery("UPDATE [Statistics] SET [PageCount] = [PageCount] - 1");
+                    // The delete and the counter decrement commit or roll back together; an
+                    // unknown ID deletes no row and lowers nothing.
+                    if (db.ExecuteNonQuery(String.Format("DELETE FROM [Page] WHERE [ID] = {0}", id)) > 0)
+                    {
+                        db.ExecuteNonQuery("UPDATE [Statistics] SET [PageCount] = [PageCount] - 1");
+                    }
                     db.Commit();
                 }
                 catch (Exception ex)

@@ -52,7 +52,7 @@ namespace privaLor.Data.Tests
         }
 
         [Fact]
-        public void UpdateArticleChangesOnlyTheRow()
+        public void UpdateArticleChangesRowAndMovesCategoryCount()
         {
             int cid = AddCategory();
             int other = AddCategory();
@@ -68,7 +68,9 @@ namespace privaLor.Data.Tests
             Assert.Equal("Changed", read.Title);
             Assert.Equal(other, read.Category.ID);
             Assert.Equal("y,z", read.Tags.GetString);
-            Assert.Equal(1, Scalar(string.Format("SELECT [PostCount] FROM [Category] WHERE [ID] = {0}", cid)));
+            Assert.Equal(0, Scalar(string.Format("SELECT [PostCount] FROM [Category] WHERE [ID] = {0}", cid)));
+            Assert.Equal(1, Scalar(string.Format("SELECT [PostCount] FROM [Category] WHERE [ID] = {0}", other)));
+            Assert.Equal(1, Scalar("SELECT [ArtCount] FROM [Statistics]"));
         }
 
         [Fact]
