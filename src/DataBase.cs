@@ -42,20 +42,20 @@ namespace privaLor.Data
         /// </summary>
         private static void initConn()
         {
-            using (_DbHelper saveSct = new _DbHelper(_conn))
+            using (_DbHelper _DbHandler = new _DbHelper(_conn))
             {
                 
-                saveSct.Open();
+                _DbHandler.Open();
                 // Both tables are seeded in one transaction, so a failure leaves neither
                 // half-filled.
-                saveSct.BeginTransaction();
+                _DbHandler.BeginTransaction();
 
                 try
                 {
                     #region "Setting"表初始化检查
                     // Seeds only an empty table and never changes existing rows, so assigning Conn
                     // again is harmless.
-                    if (Convert.ToInt32(saveSct.ExecuteScalar("SELECT COUNT([ID]) FROM [Setting]")) == 0)
+                    if (Convert.ToInt32(_DbHandler.ExecuteScalar("SELECT COUNT([ID]) FROM [Setting]")) == 0)
                     {
                         // Text values carry their own single quotes because they are written
                         // straight into the SQL, while numbers go in bare. For example, Name
@@ -105,13 +105,13 @@ namespace privaLor.Data
                         insertField = insertField.Substring(0, insertField.Length - 1);
                         insertValue = insertValue.Substring(0, insertValue.Length - 1);
 
-                        saveSct.ExecuteNonQuery(string.Format("INSERT INTO [Setting] ({0}) VALUES ({1})",
+                        _DbHandler.ExecuteNonQuery(string.Format("INSERT INTO [Setting] ({0}) VALUES ({1})",
                             insertField, insertValue));
                     }
                     #endregion
 
                     #region "Statistics"表初始化检查
-                    if (Convert.ToInt32(saveSct.ExecuteScalar("SELECT COUNT([ID]) FROM [Statistics]")) == 0)
+                    if (Convert.ToInt32(_DbHandler.ExecuteScalar("SELECT COUNT([ID]) FROM [Statistics]")) == 0)
                     {
                         Dictionary<string, object> dic = new Dictionary<string, object>();
                         dic.Add("TagCount", 0);
@@ -136,22 +136,22 @@ namespace privaLor.Data
                         insertField = insertField.Substring(0, insertField.Length - 1);
                         insertValue = insertValue.Substring(0, insertValue.Length - 1);
 
-                        saveSct.ExecuteNonQuery(string.Format("INSERT INTO [Statistics] ({0}) VALUES ({1})",
+                        _DbHandler.ExecuteNonQuery(string.Format("INSERT INTO [Statistics] ({0}) VALUES ({1})",
                             insertField, insertValue));
                     }
                     #endregion
 
-                    saveSct.Commit();
+                    _DbHandler.Commit();
                 }
                 catch (Exception ex)
                 {
                     // Undoes any row inserted before the failure, then passes the exception on.
-                    saveSct.Rollback();
+                    _DbHandler.Rollback();
                     throw ex;
                 }
 
                 // Reached only on success. On failure the using block still disposes the helper.
-                saveSct.Close();
+                _DbHandler.Close();
             }
            
         }
@@ -167,24 +167,24 @@ namespace privaLor.Data
 
             // Uses the static connection string, so Conn must be set first. The statement runs in
             // a transaction and is committed only if it completes.
-            using (_DbHelper _Sct = new _DbHelper(_conn))
+            using (_DbHelper _DbHandler = new _DbHelper(_conn))
             {
-                _Sct.Open();
-                _Sct.BeginTransaction();
+                _DbHandler.Open();
+                _DbHandler.BeginTransaction();
 
                 try
                 {
-                    _ds = _Sct.ExecuteDataSet(sql);
+                    _ds = _DbHandler.ExecuteDataSet(sql);
 
-                    _Sct.Commit();
+                    _DbHandler.Commit();
                 }
                 catch (Exception ex)
                 {
-                    _Sct.Rollback();
+                    _DbHandler.Rollback();
                     throw ex;
                 }
 
-                _Sct.Close();
+                _DbHandler.Close();
             }
 
             return _ds;
