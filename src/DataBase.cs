@@ -131,7 +131,7 @@ namespace privaLor.Data
                         foreach (KeyValuePair<string, object> _curItem in dic)
                         {
                             insertField += string.Format("[{0}],", _curItem.Key);
-                            insertValue += string.Format("{0},", _curItem.Value.ToString());
+                            insertValue += string.Format("{0},", _curItem.Value);
                         }
                         insertField = insertField.Substring(0, insertField.Length - 1);
                         insertValue = insertValue.Substring(0, insertValue.Length - 1);
